@@ -221,7 +221,7 @@ namespace VVVV.Nodes
 
 			// the tracking happens in this function
 			// we need to send everything so we can convert it inside the function
-			track(rects, FInTimer as Spread<int>, FInMaxLifetime as Spread<int>);
+			track(rects, FInTimer, FInMaxLifetime);
 			// now we run the additional functions of the Tracker Class to smooth values and do other stuff like radius searching
 			foreach (Tracker tracker in trackerList){
 				tracker.run(FInSMoothing[0], FInSearchRadius[0], FInSearchRadiusPercent[0]);
@@ -268,7 +268,7 @@ namespace VVVV.Nodes
 		public List<Tracker> trackerList = new List<Tracker>();
 		
 		
-		private void track (List<Rectangle> rects, Spread<int> timers, Spread<int> maxLifetimes) {
+		private void track (List<Rectangle> rects, ISpread<int> timers, ISpread<int> maxLifetimes) {
 			
 			// if trackerList is empty, write incoming rects to Tracker
 			if (trackerList.Count == 0){
