@@ -251,8 +251,7 @@ namespace VVVV.Nodes
 		
 		// Helper Function to calculate the distance
 		public static double CalculateDistance (Vector2D location1, Vector2D location2){
-			Vector2D dist = location1 - location2;
-			return dist.Length;
+			return (location1 - location2).Length;
 		}
 		
 		
@@ -260,9 +259,7 @@ namespace VVVV.Nodes
 		public double CheckSimilar (Rectangle rect1, Rectangle rect2){
 			// Only width and height are compared; position is checked separately against the
 			// search radius.
-			double value =  (rect1.size - rect2.size).Length;
-			
-			return value;
+			return (rect1.size - rect2.size).Length;
 		}
 
 		public List<Tracker> trackerList = new List<Tracker>();
@@ -408,8 +405,7 @@ namespace VVVV.Nodes
 					// remove the trackers marked for deletion, going backwards so the
 					// indices stay valid while removing
 					for (var i = trackerList.Count-1; i >= 0; i--){
-						Tracker trackerUpdater = trackerList[i];
-						if(trackerUpdater.delete){
+						if(trackerList[i].delete){
 							trackerList.RemoveAt(i);
 						}
 					}
